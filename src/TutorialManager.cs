@@ -115,13 +115,12 @@ public class TutorialManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Turns off the panels root, then also each child except the one named "ExitButton", so those
-    /// children stay off if the root is enabled again.
+    /// Keeps the panels root shown and turns off each child except the one named "ExitButton", so the
+    /// player can still leave the finished tutorial.
     /// </summary>
     private void OnTutorialFinished()
     {
         isActive = false;
-        panels.SetActive(false);
         for (int i = 0; i < panels.transform.childCount; i++)
         {
             if (panels.transform.GetChild(i).gameObject.name != "ExitButton")
