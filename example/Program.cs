@@ -74,6 +74,7 @@ public static class Game
     {
         string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return;
+        GameObject target = words.Length > 1 ? Find(words[1]) : null;
 
         if (words[0] == "wait")
         {
@@ -85,13 +86,13 @@ public static class Game
             foreach (TextMeshProUGUI text in PlayerLoop.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<TextMeshProUGUI>()))
                 if (text.text != "") Console.WriteLine($"{text.gameObject.name}: {text.text.Replace("\n", "\\n")}");
         }
-        else if (words.Length < 2 || Find(words[1]) == null)
+        else if (target == null)
         {
             Console.WriteLine($"No such object or command: {line}");
         }
         else
         {
-            Command(words, Find(words[1]));
+            Command(words, target);
         }
 
         PlayerLoop.RunFrame(FrameLength);
