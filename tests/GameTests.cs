@@ -33,6 +33,11 @@ public class GameTests
     static void Tutorial(string contentJson = null)
     {
         Load("Tutorial", contentJson);
+        ClickThroughIntro();
+    }
+
+    static void ClickThroughIntro()
+    {
         for (int i = 0; i < 6; i++) Run("click Dialog");
     }
 
@@ -56,7 +61,7 @@ public class GameTests
 
         Load("MainMenu");
         Run("click StartButton", "wait 0");
-        for (int i = 0; i < 6; i++) Run("click Dialog");
+        ClickThroughIntro();
         Run("click OuijaPlanchette", "wait 0");
         Assert.True(Active("OuijaButton"));
 
