@@ -227,7 +227,8 @@ public class OuijaPlanchetteController : MonoBehaviour
     {
         if (runningRoutine != null)
         {
-            StopCoroutine(runningRoutine);
+            // Stops the nested spelling and moving routines too, not just the outer one.
+            StopAllCoroutines();
             runningRoutine = null;
         }
 

@@ -93,6 +93,10 @@ public class TarotCard : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
     /// </summary>
     public void ResetToPosition(float duration = 0.4f)
     {
+        // DOKill(true) completes running tweens first, so their end values are applied before the
+        // new ones begin, and a running flip turns the card face up before it is reset face down.
+        transform.DOKill(true);
+
         isPlaced = false;
         isFlipped = false;
         fanAngle = originalFanAngle;
@@ -100,9 +104,6 @@ public class TarotCard : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         TooltipSystem.Hide();
 
         transform.SetParent(deckParent, true);
-        // DOKill(true) completes running tweens first, so their end values are applied before the
-        // new ones begin.
-        transform.DOKill(true);
 
         rectTransform
             .DOAnchorPos(deckLocalPosition, duration)
@@ -173,7 +174,9 @@ public class TarotCard : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
 
         if (isFlipped)
         {
-            LeanTween.cancel(delay.uniqueId);
+            // Null until a turned card was hovered, e.g. when a card turns under the pointer.
+            if (delay != null)
+                LeanTween.cancel(delay.uniqueId);
             TooltipSystem.Hide();
         }
     }

@@ -175,6 +175,8 @@ namespace UnityEngine
         {
             if (routine != null) routine.done = true;
         }
+
+        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     }
 
     public sealed class Coroutine
@@ -259,6 +261,12 @@ namespace UnityEngine
             if (!root.activeInHierarchy) return;
             foreach (Component c in components.ToArray())
                 if (c.gameObject.activeInHierarchy && c.transform.IsUnder(root.transform)) Wake(c, true);
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            foreach (Coroutine co in coroutines)
+                if (co.owner == owner) co.done = true;
         }
 
         internal static void Disable()

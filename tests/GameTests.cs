@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,8 +17,9 @@ public class GameTests
     public GameTests()
     {
         Console.SetOut(output);
-        // A new run of the game starts with no Ouija use.
+        // A new run of the game starts with no Ouija use and no tooltip scheduled.
         OuijaPlanchetteController.ResetOuijaUses();
+        typeof(TarotCard).GetField("delay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     static void Load(string scene, string contentJson = null) => Game.Start(contentJson ?? ShippedContent, scene);
@@ -221,6 +223,13 @@ public class GameTests
         Run("click OuijaButton", "wait 12");
         Assert.Equal("ДА", Text("OutputText"));
         Assert.Equal(Find("А").transform.position, Find("Planchette").transform.position);
+
+        // A reset while the answer is spelled stops the spelling and the planchette.
+        Run("send OuijaPanel ResetForCurrentCharacter", "click OuijaButton", "wait 1", "send OuijaPanel ResetForCurrentCharacter");
+        Vector3 stopped = Find("Planchette").transform.position;
+        Run("wait 12");
+        Assert.Equal("", Text("OutputText"));
+        Assert.Equal(stopped, Find("Planchette").transform.position);
     }
 
     [Fact]
@@ -271,13 +280,18 @@ public class GameTests
         Assert.Equal("Deck", Find("Card1").transform.parent.name);
         Assert.Equal(-160f, Anchored("Card1").x, 0.01f);
         Assert.Equal("card_back", Find("Card1").GetComponent<Image>().sprite.name);
+
+        // A reset while the card is still turning leaves it face down.
+        Run("drag Card1 Slot1", "send TarotPanel ResetForCurrentCharacter", "wait 1");
+        Assert.Equal("card_back", Find("Card1").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
     public void HoveringATurnedCardShowsItsTooltipAfterHalfASecond()
     {
         Tutorial();
-        Run("click TarotCards", "drag Card1 Slot1", "wait 1", "hover Card1", "wait 0.3");
+        // The card turns under the pointer, which then leaves it before any hover.
+        Run("click TarotCards", "drag Card1 Slot1", "wait 1", "leave Card1", "hover Card1", "wait 0.3");
         Assert.False(Active("Tooltip"));
         Run("wait 0.3");
         Assert.True(Active("Tooltip"));
